@@ -1,0 +1,113 @@
+-- The tables, the stored procedure and the function of the application's database that the data sets read.
+-- Codes, ids, flags and yyyyMMdd dates are VARCHAR; amounts DECIMAL(18,2); counted sequence numbers and ids INT.
+
+-- Users and workflow
+CREATE TABLE SUSER (UserName VARCHAR(50) NOT NULL PRIMARY KEY, EmployeeID VARCHAR(8), Token VARCHAR(100))
+CREATE TABLE PCMWFCUSTGRUPAPPR (EmployeeID VARCHAR(8), RoleID VARCHAR(20))
+CREATE TABLE PCMWFDEFBIZDATA (BizProcessID VARCHAR(20), TaskID VARCHAR(20), TableReference VARCHAR(50), FieldID VARCHAR(50),
+    IsReadOnly VARCHAR(1), IsRequired VARCHAR(1), IsVisible VARCHAR(1))
+CREATE TABLE PCMWFDEFTABLEBODY (BizProcessID VARCHAR(20), BizFlowID VARCHAR(20), TableName VARCHAR(50), Type VARCHAR(10))
+CREATE TABLE PCMWFRUNMAIN (RegID VARCHAR(20), BizprocID VARCHAR(20), EmpIDCreate VARCHAR(8), CreateDate VARCHAR(14),
+    Subject VARCHAR(250), Description VARCHAR(500))
+CREATE TABLE PCMWFRUNTASK (RegID VARCHAR(20), Sequence INT, TaskID VARCHAR(20), WorkFlowStatus VARCHAR(1))
+CREATE TABLE PCMWFRUNPIC (RegID VARCHAR(20), Sequence INT, PICUser VARCHAR(50), PICEmpID VARCHAR(8), PICPosition VARCHAR(20),
+    PICGroup VARCHAR(20), IsExecute VARCHAR(1))
+
+-- Data dictionary
+CREATE TABLE SDATATABLE (TableName VARCHAR(50), TableDescription VARCHAR(250), TableType VARCHAR(2), StoreTable VARCHAR(50))
+CREATE TABLE SDATASOURCE (DataSourceName VARCHAR(50), StringQuery VARCHAR(4000))
+CREATE TABLE SDATATABLEFIELD (TableName VARCHAR(50), FieldName VARCHAR(50), SeqNum INT, Sequence INT, ColumnNo INT,
+    DataType VARCHAR(20), Length INT, Prec INT, Scale INT, DataRef VARCHAR(50), TableRef VARCHAR(50), FixedValue VARCHAR(250),
+    SearchType VARCHAR(20), SearchFunction VARCHAR(100), FormatRef VARCHAR(50), DefaultValue VARCHAR(250), SelectFunction VARCHAR(100),
+    ParamCombo VARCHAR(250), TriggerCombo VARCHAR(250), LookupFunction VARCHAR(100), IsPrimaryKey VARCHAR(1), IsIdentity VARCHAR(1),
+    AllowNull VARCHAR(1), ValueField VARCHAR(50), DisplayValue VARCHAR(50), LookupGrid VARCHAR(100), LookupFilter VARCHAR(250),
+    IsCustomizationFilter VARCHAR(1))
+CREATE TABLE SDATAFIELDREFTXT (FieldName VARCHAR(50), LangId VARCHAR(5), HeaderTitle VARCHAR(100), ScreenCaption VARCHAR(100),
+    ShortDescription VARCHAR(100))
+CREATE TABLE PCMFUNC (FuncName VARCHAR(100), FunctionCode VARCHAR(100), ACTIVE VARCHAR(1))
+CREATE TABLE PCMBSDOCFIELD (DocType VARCHAR(10), TableName VARCHAR(50), FieldName VARCHAR(50), IsRequired VARCHAR(1),
+    IsReadOnly VARCHAR(1), IsHidden VARCHAR(1), GridView VARCHAR(1), IsSummary VARCHAR(1), IsGroup VARCHAR(1))
+CREATE TABLE PCMBSENTERPRISENUMBERDOC (TableName VARCHAR(50) NOT NULL PRIMARY KEY, CurrentID VARCHAR(8))
+CREATE TABLE WIZCATNUM (EmployeeType VARCHAR(3) NOT NULL PRIMARY KEY, LastID VARCHAR(8))
+
+-- Organisation and employees
+CREATE TABLE PCMEPOMRECAP (EmployeeID VARCHAR(8), FullName VARCHAR(250), isHead VARCHAR(1), Unit VARCHAR(8), UnitLevel VARCHAR(5),
+    DirectSupervisor1 VARCHAR(8))
+CREATE TABLE PCMEPORMOBJ (ObjectClass VARCHAR(2), ObjectClassDescription VARCHAR(100))
+CREATE TABLE PCMEPORMMDLIST (ObjectClass VARCHAR(2))
+CREATE TABLE PCMEPEMPOFF (EmployeeOffice VARCHAR(18), EmployeeOfficeDesc VARCHAR(100), StartDate VARCHAR(8), EndDate VARCHAR(8))
+CREATE TABLE PHROM0001 (ObjectID VARCHAR(18), ObjectClass VARCHAR(2), ObjectDescription VARCHAR(100), StartDate VARCHAR(8), EndDate VARCHAR(8))
+CREATE TABLE PHROM0036 (EmployeeID VARCHAR(8), ObjectID VARCHAR(18), ObjectClass VARCHAR(2), BookingStatus VARCHAR(2))
+CREATE TABLE PHROM0037 (ObjectID VARCHAR(18), ObjectClass VARCHAR(2), StartDate VARCHAR(8), EndDate VARCHAR(8), SessionDay INT,
+    SessionSequence INT, Date VARCHAR(8), StartTime VARCHAR(6), EndTime VARCHAR(6))
+CREATE TABLE PHRPA0001 (EmployeeID VARCHAR(8), ExternalID VARCHAR(20), FullName VARCHAR(250), StartDate VARCHAR(8), EndDate VARCHAR(8))
+CREATE TABLE PHRPA0002 (EmployeeID VARCHAR(8), StartDate VARCHAR(8), EndDate VARCHAR(8), CompanyID VARCHAR(10), EmployeeArea VARCHAR(10),
+    EmployeeOffice VARCHAR(18), PayrollGroup VARCHAR(8), Position VARCHAR(20), Job VARCHAR(18), EmployeeStatus VARCHAR(2))
+CREATE TABLE PHRPA0015 (EmployeeID VARCHAR(8), ApplicantID VARCHAR(8))
+CREATE TABLE PHRRC0001 (EmployeeID VARCHAR(8), ExternalID VARCHAR(20), FullName VARCHAR(250), StartDate VARCHAR(8), EndDate VARCHAR(8))
+CREATE TABLE PHRRC0002 (EmployeeID VARCHAR(8), StartDate VARCHAR(8), EndDate VARCHAR(8), ApplicantAction VARCHAR(2),
+    ApplicantStatus VARCHAR(2), CompanyID VARCHAR(10))
+CREATE TABLE PHRRC0003 (EmployeeID VARCHAR(8), StartDate VARCHAR(8), EndDate VARCHAR(8), PayrollType VARCHAR(2), PayrollArea VARCHAR(2),
+    PayrollClass VARCHAR(2), PayrollGrade VARCHAR(2))
+CREATE TABLE PHRTMWSCAL (Country VARCHAR(20), WorkScheduleType VARCHAR(20), Year VARCHAR(4), DateSpecified VARCHAR(8), DayType VARCHAR(2),
+    PublicHoliday VARCHAR(100), CreateBy VARCHAR(50), CreateDate VARCHAR(14), ChangeBy VARCHAR(50), ChangeDate VARCHAR(14))
+
+-- Payroll
+CREATE TABLE PCMEPMDCONSUB (TableName VARCHAR(50), MdSub VARCHAR(10))
+CREATE TABLE PHRPYCU0300 (WageTypeDefinition VARCHAR(10), WTDefinitionDesc VARCHAR(100), Valuation VARCHAR(2), Overwrite VARCHAR(1),
+    IsActive VARCHAR(1), WTAuthorizationGroup VARCHAR(10), StartDate VARCHAR(8), EndDate VARCHAR(8))
+CREATE TABLE PHRPYCU0303 (WageType VARCHAR(10), StartDate VARCHAR(8), EndDate VARCHAR(8), Amount DECIMAL(18,2), Currency VARCHAR(3))
+CREATE TABLE PHRPYCU0304 (WageType VARCHAR(10), StartDate VARCHAR(8), EndDate VARCHAR(8), PayrollType VARCHAR(2), PayrollArea VARCHAR(2),
+    PayrollClass VARCHAR(2), PayrollGrade VARCHAR(2), Amount DECIMAL(18,2), Currency VARCHAR(3))
+CREATE TABLE PHRPYTR0303 (EmployeeID VARCHAR(8), PayrollPeriod VARCHAR(8), WageType VARCHAR(10), Amount DECIMAL(18,2))
+
+-- Finance and logistics documents
+CREATE TABLE PCMFILOACCCOMPANY (CompanyID VARCHAR(10), GlAccount VARCHAR(20), Description VARCHAR(250))
+CREATE TABLE PCMFILOCOAGL (GlAccount VARCHAR(20), AccountClass VARCHAR(10), AccountType VARCHAR(10), AccountSubTyp VARCHAR(10),
+    Clearing VARCHAR(1), SLMandatory VARCHAR(1), SLType VARCHAR(10))
+CREATE TABLE CFILOMASSPOSTLOGHEADER (ID INT NOT NULL PRIMARY KEY)
+CREATE TABLE PCMBSTRANSHEADER (TransType VARCHAR(10), TableName VARCHAR(50))
+CREATE TABLE PCMBSDOCREF (TransType VARCHAR(10), DocType VARCHAR(10), TransTypeRef VARCHAR(10), DocTypeRef VARCHAR(10))
+CREATE TABLE PCMBSDOCSTATUS (DocStatus VARCHAR(2), Description VARCHAR(100))
+CREATE TABLE PCMBSLOGDOCSTATUS (DocStatus VARCHAR(2), Description VARCHAR(100))
+CREATE TABLE PTRFINANCEHEAD (DocType VARCHAR(10), DocNo VARCHAR(20), DocDate VARCHAR(8), DocStatus VARCHAR(2), CompanyID VARCHAR(10),
+    BusinessUnit VARCHAR(10), ExternalID VARCHAR(20), Description VARCHAR(250), PostingDate VARCHAR(8), CreateBy VARCHAR(50), CreateDate VARCHAR(14))
+CREATE TABLE PTRFINANCEITEM (DocNo VARCHAR(20), HeaderSequence INT, ItemStatus VARCHAR(1), AmountDebet DECIMAL(18,2), AmountCredit DECIMAL(18,2))
+CREATE TABLE PTRSALESHEADER (DocType VARCHAR(10), DocNo VARCHAR(20), DocDate VARCHAR(8), DocStatus VARCHAR(2), CompanyID VARCHAR(10),
+    BusinessUnit VARCHAR(10), ExternalID VARCHAR(20), CustPONumber VARCHAR(50), InvoiceNumber VARCHAR(50), TransTypeRef VARCHAR(10),
+    DocTypeRef VARCHAR(10), Description VARCHAR(250), CreateBy VARCHAR(50), CreateDate VARCHAR(14))
+CREATE TABLE PTRSALESPAYTERM (DocNo VARCHAR(20), DocItemID VARCHAR(10), Description VARCHAR(250), Status VARCHAR(1))
+CREATE TABLE PTRPURCHHEAD (DocType VARCHAR(10), DocNo VARCHAR(20), DocDate VARCHAR(8), DocStatus VARCHAR(2), CompanyID VARCHAR(10),
+    BusinessUnit VARCHAR(10), ExternalID VARCHAR(20), CreateBy VARCHAR(50), CreateDate VARCHAR(14))
+CREATE TABLE PTRSALESPAYTERMPURCH (DocNo VARCHAR(20), DocItemID VARCHAR(10), Description VARCHAR(250), Status VARCHAR(1))
+CREATE TABLE PTRPRODUCTIONHEAD (DocType VARCHAR(10), DocNo VARCHAR(20), DocDate VARCHAR(8), DocStatus VARCHAR(2), CompanyID VARCHAR(10),
+    ExternalID VARCHAR(20), CreateBy VARCHAR(50), CreateDate VARCHAR(14))
+CREATE TABLE PTRDELIVERYHEAD (DocType VARCHAR(10), DocNo VARCHAR(20), DocDate VARCHAR(8), DocStatus VARCHAR(2), ExternalID VARCHAR(20),
+    CreateBy VARCHAR(50), CreateDate VARCHAR(14))
+CREATE TABLE PTRMATERIALHEAD (DocType VARCHAR(10), DocNo VARCHAR(20), DocDate VARCHAR(8), DocStatus VARCHAR(2), ReceiverID VARCHAR(10),
+    ExternalID VARCHAR(20), CreateBy VARCHAR(50), CreateDate VARCHAR(14))
+CREATE TABLE PTRMATERIALITEM (DocNo VARCHAR(20))
+CREATE TABLE PTRALLOCATION (DocNo VARCHAR(20), ItemStatus VARCHAR(1))
+GO
+
+-- The date in the given pattern, where mm is the month ('yyyymmdd' gives 20261214).
+CREATE FUNCTION dbo.fn_formatdatetime(@date DATETIME, @format VARCHAR(20)) RETURNS VARCHAR(20)
+AS
+BEGIN
+    RETURN FORMAT(@date, REPLACE(@format, 'mm', 'MM'))
+END
+GO
+
+-- For each employee from @EmployeeStart to @EmployeeEnd, the last payroll period paid up to @Period.
+CREATE PROCEDURE dbo.CEKPAYMENTUPTO @EmployeeStart VARCHAR(8), @EmployeeEnd VARCHAR(8), @Period VARCHAR(8)
+AS
+BEGIN
+    SELECT EmployeeID, MAX(PayrollPeriod) AS PaymentUpTo
+    FROM PHRPYTR0303
+    WHERE EmployeeID >= @EmployeeStart
+        AND EmployeeID <= @EmployeeEnd
+        AND PayrollPeriod <= @Period
+    GROUP BY EmployeeID
+    ORDER BY EmployeeID
+END
+GO
