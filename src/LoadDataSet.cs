@@ -641,11 +641,12 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             StringBuilder _qSP = new StringBuilder();
             _qSP.Append(" SELECT DISTINCT COUNT(*) CountInbox FROM dbo.PCMWFRUNPIC runpic ");
             _qSP.Append(" WHERE  ( runpic.IsExecute = '0' OR runpic.IsExecute IS NULL ) ");
-            _qSP.AppendFormat(" AND ( runpic.PICUser = '{0}' OR runpic.PICEmpID = '{1}' ) ", EscapeSqlLiteral(UserPass.UserName), EscapeSqlLiteral(UserPass.EmployeeID));
+            _qSP.AppendFormat(" AND ( ( runpic.PICUser = '{0}' OR runpic.PICEmpID = '{1}' ) ", EscapeSqlLiteral(UserPass.UserName), EscapeSqlLiteral(UserPass.EmployeeID));
             if (!string.IsNullOrWhiteSpace(position))
                 _qSP.AppendFormat(" OR (runpic.PICPosition != '' AND runpic.PICPosition = '{0}' ) ", EscapeSqlLiteral(position));
             foreach (var _item in _group)
                 _qSP.AppendFormat(" OR (runpic.PICGroup != '' AND runpic.PICGroup = '{0}' ) ", EscapeSqlLiteral(_item));
+            _qSP.Append(" ) ");
 
             DbParameter[] _param = new DbParameter[] { };
             DbParameter[] retVal = new DbParameter[] { };

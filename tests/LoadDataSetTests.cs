@@ -154,7 +154,7 @@ public class LoadDataSetTests : IClassFixture<DatabaseFixture>
         Insert("PCMWFCUSTGRUPAPPR", "EmployeeID,RoleID", "E001", "G1");
         Insert("PCMWFRUNPIC", "RegID,PICUser,PICEmpID,PICPosition,PICGroup,IsExecute",
             "R1", "u1", "", "", "", "0", "R2", "", "E001", "", "", null, "R3", "", "", "P1", "", "0",
-            "R4", "", "", "", "G1", "0", "R5", "u1", "", "", "", "1", "R6", "", "", "", "G2", "0");
+            "R4", "", "", "", "G1", "0", "R5", "u1", "", "", "", "1", "R6", "", "", "", "G2", "0", "R7", "", "", "", "G1", "1");
         Assert.Equal(List("4"), Col(Data.PDSINBOXCOUNT("Token[=]tok1"), "CountInbox"));
     }
 
