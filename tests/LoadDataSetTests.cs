@@ -68,7 +68,7 @@ public class LoadDataSetTests : IClassFixture<DatabaseFixture>
             "JV", "F3", "20261210", "1", "C02", "BU1", "XF3", "Journal 3", "20261211", "20261210080000",
             "JV", "F4", "20261210", "0", "C01", "BU1", "XF4", "Draft", "20261211", "20261210080000");
         Insert("PTRFINANCEITEM", "DocNo,HeaderSequence,ItemStatus,AmountDebet,AmountCredit",
-            "F1", 1, "0", 100, 0, "F1", 2, "1", 0, 100, "F2", 1, "0", 50.5, 0, "F3", 1, "2", 10, 10);
+            "F1", 1, "0", 100, 0, "F1", 2, "1", 0, 100, "F2", 1, "0", 10.10, 10.10, "F2", 2, "0", 10.10, 10.10, "F2", 3, "0", 10.10, 10.10, "F3", 1, "2", 10, 10);
         Insert("PTRSALESHEADER", "DocType,DocNo,DocDate,DocStatus,CompanyID,BusinessUnit,ExternalID,CustPONumber,InvoiceNumber,TransTypeRef,DocTypeRef,Description",
             "SO", "S1", "20261205", "3", "C01", "BU2", "XS1", "PO1", "INV1", "FIN", "JV", "Sale 1",
             "SO", "S2", "20261206", "3", "C01", "BU2", "XS2", "PO2", "INV2", "FIN", "JV", "Sale 2",
@@ -402,8 +402,8 @@ public class LoadDataSetTests : IClassFixture<DatabaseFixture>
         SeedDocuments();
         var rows = Data.PDSFILOMASSPOSTING(",,,,C01,");
         Assert.Equal(List("F1,F2"), Col(rows, "DocNo"));
-        Assert.Equal(List("100,50.5"), new[] { "F1", "F2" }.Select(d => Convert.ToString(Row(rows, "DocNo", d)["TotalDebet"], CultureInfo.InvariantCulture)));
-        Assert.Equal(List("100,0"), new[] { "F1", "F2" }.Select(d => Convert.ToString(Row(rows, "DocNo", d)["TotalCredit"], CultureInfo.InvariantCulture)));
+        Assert.Equal(List("100,30.3"), new[] { "F1", "F2" }.Select(d => Convert.ToString(Row(rows, "DocNo", d)["TotalDebet"], CultureInfo.InvariantCulture)));
+        Assert.Equal(List("100,30.3"), new[] { "F1", "F2" }.Select(d => Convert.ToString(Row(rows, "DocNo", d)["TotalCredit"], CultureInfo.InvariantCulture)));
     }
 
     [Fact]

@@ -27,7 +27,8 @@ namespace SqlServerStandIn
                 while (table.Columns.Contains(name)) name += "_";
                 table.Columns.Add(name, typeof(object));
             }
-            foreach (object[] row in Rows) table.Rows.Add(row);
+            // SQLite keeps DECIMAL as REAL; it comes back as decimal, as SQL Server gives DECIMAL, rounded to the 15 digits a double holds.
+            foreach (object[] row in Rows) table.Rows.Add(row.Select(value => value is double number ? (decimal)number : value).ToArray());
             return table;
         }
     }
@@ -55,6 +56,7 @@ namespace SqlServerStandIn
         {
             connection.CreateFunction("tsql_left", (string s, int n) => s?.Substring(0, Math.Min(n, s.Length)));
             connection.CreateFunction("tsql_right", (string s, int n) => s?.Substring(s.Length - Math.Min(n, s.Length)));
+            connection.CreateFunction("tsql_add", (object a, object b) => Add(a, b));
             connection.CreateFunction("getdate", () => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
             connection.CreateFunction("format", (string date, string format) => date == null ? null : DateTime.Parse(date, CultureInfo.InvariantCulture).ToString(format, CultureInfo.InvariantCulture));
             var runner = new BatchRunner(connection);
@@ -63,6 +65,15 @@ namespace SqlServerStandIn
             {
                 if (Parse((string)module[0]).Batches[0].Statements[0] is CreateFunctionStatement function) AddFunction(connection, function);
             }
+        }
+
+        /// <summary>+ as T-SQL has it: NULL gives NULL, two texts concatenate, otherwise the operands add as numbers.</summary>
+        private static object Add(object a, object b)
+        {
+            if (a == null || a is DBNull || b == null || b is DBNull) return null;
+            if (a is string && b is string) return (string)a + (string)b;
+            if (a is double || b is double) return System.Convert.ToDouble(a, CultureInfo.InvariantCulture) + System.Convert.ToDouble(b, CultureInfo.InvariantCulture);
+            return System.Convert.ToInt64(a, CultureInfo.InvariantCulture) + System.Convert.ToInt64(b, CultureInfo.InvariantCulture);
         }
 
         private static void AddFunction(SqliteConnection connection, CreateFunctionStatement function)
@@ -299,10 +310,13 @@ namespace SqlServerStandIn
             using (SqliteCommand command = Command(sql, parameters)) command.ExecuteNonQuery();
         }
 
-        /// <summary>The fragment in SQLite's dialect, token by token; a replaced range of tokens gives its text instead.</summary>
+        /// <summary>The fragment in SQLite's dialect, token by token; a replaced range of tokens gives its text instead,
+        /// and a binary + becomes a call of tsql_add on its operands.</summary>
         private string Translate(TSqlFragment fragment, Dictionary<int, (int Last, string Text)> replaced = null)
         {
             IList<TSqlParserToken> tokens = fragment.ScriptTokenStream;
+            var additions = new Additions();
+            fragment.Accept(additions);
             var sql = new StringBuilder();
             for (int i = fragment.FirstTokenIndex; i <= fragment.LastTokenIndex; i++)
             {
@@ -312,6 +326,11 @@ namespace SqlServerStandIn
                 {
                     sql.Append(replacement.Text);
                     i = replacement.Last;
+                }
+                else if (additions.Outermost.TryGetValue(i, out BinaryExpression addition))
+                {
+                    sql.Append("tsql_add(" + Translate(addition.FirstExpression) + ", " + Translate(addition.SecondExpression) + ")");
+                    i = addition.LastTokenIndex;
                 }
                 else if (token.TokenType == TSqlTokenType.With && IsNoLockHint(tokens, next, out int end))
                 {
@@ -325,15 +344,6 @@ namespace SqlServerStandIn
                 {
                     sql.Append(ColumnsView);
                     i = Significant(tokens, next, 1);
-                }
-                else if (token.TokenType == TSqlTokenType.Plus)
-                {
-                    // + with a text operand is concatenation; with a number literal on either side it stays addition; a unary + drops.
-                    int previous = Significant(tokens, i, -1);
-                    if (previous >= 0 && EndsOperand(tokens[previous].TokenType))
-                    {
-                        sql.Append(IsNumber(tokens, previous) || IsNumber(tokens, next) ? "+" : "||");
-                    }
                 }
                 else if (token.TokenType == TSqlTokenType.Variable && tableVariables.TryGetValue(token.Text, out string table))
                 {
@@ -384,27 +394,17 @@ namespace SqlServerStandIn
 
         private static bool Is(IList<TSqlParserToken> tokens, int index, TSqlTokenType type) => index >= 0 && tokens[index].TokenType == type;
 
-        private static bool IsNumber(IList<TSqlParserToken> tokens, int index) =>
-            Is(tokens, index, TSqlTokenType.Integer) || Is(tokens, index, TSqlTokenType.Numeric) || Is(tokens, index, TSqlTokenType.Real);
-
-        private static bool EndsOperand(TSqlTokenType type)
+        /// <summary>The binary + expressions of a fragment, the outermost one by its first token.</summary>
+        private class Additions : TSqlFragmentVisitor
         {
-            switch (type)
+            public readonly Dictionary<int, BinaryExpression> Outermost = new Dictionary<int, BinaryExpression>();
+
+            public override void Visit(BinaryExpression node)
             {
-                case TSqlTokenType.Identifier:
-                case TSqlTokenType.QuotedIdentifier:
-                case TSqlTokenType.AsciiStringLiteral:
-                case TSqlTokenType.UnicodeStringLiteral:
-                case TSqlTokenType.Integer:
-                case TSqlTokenType.Numeric:
-                case TSqlTokenType.Real:
-                case TSqlTokenType.Variable:
-                case TSqlTokenType.RightParenthesis:
-                case TSqlTokenType.End:
-                case TSqlTokenType.Null:
-                    return true;
-                default:
-                    return false;
+                if (node.BinaryExpressionType == BinaryExpressionType.Add && !(Outermost.TryGetValue(node.FirstTokenIndex, out BinaryExpression outer) && outer.LastTokenIndex >= node.LastTokenIndex))
+                {
+                    Outermost[node.FirstTokenIndex] = node;
+                }
             }
         }
     }
