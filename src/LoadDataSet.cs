@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using SoldeVex.PriveBex.Core.Util;
 using SoldeVex.PriveBex.Data.Access;
 using SoldeVex.PriveBex.Data.Element;
@@ -31,6 +32,16 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             return value.ToString().Replace("'", "''");
         }
 
+        /// <summary>A condition "Field op value" of a params string, its value a parameter: the field a name, the value a quoted text or a number.</summary>
+        private static string ConditionWithParameter(string condition, List<DbParameter> param)
+        {
+            Match match = Regex.Match(condition, @"^\s*(\w+(?:\.\w+)?)\s*(=|<>|!=|<=|>=|<|>|LIKE)\s*(?:N?'((?:[^']|'')*)'|(-?\d+(?:\.\d+)?))\s*$", RegexOptions.IgnoreCase);
+            if (!match.Success) throw new ArgumentException("A condition is Field op value: " + condition);
+            string name = "@cond" + param.Count;
+            param.Add(new DbParameter { Name = name, Value = match.Groups[3].Success ? match.Groups[3].Value.Replace("''", "'") : match.Groups[4].Value });
+            return match.Groups[1].Value + " " + match.Groups[2].Value + " " + name;
+        }
+
         public List<Dictionary<string, object>> DataSetStructureWF(string _params)
         {
             List<Dictionary<string , object>> _res = new List<Dictionary<string , object>>();
@@ -52,7 +63,8 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             string _bizprocess = string.Empty;
             string[] words = _params.Split(',');
             var c = words.Count();
-            _token = words[0];
+            var _conditions = new List<DbParameter>();
+            _token = ConditionWithParameter(words[0], _conditions);
 
             for (int i = 0; i < c; i++)
             {
@@ -61,7 +73,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                     continue;
                 }
                 else
-                    _bizprocess += " AND " + words[i];
+                    _bizprocess += " AND " + ConditionWithParameter(words[i], _conditions);
             }
 
             int _count = _bizprocess.Length;
@@ -69,7 +81,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             _bizprocess = _bizprocess.Substring(5, _count - 5);
 
 
-            DbParameter[] param = new DbParameter[] { };
+            DbParameter[] param = _conditions.ToArray();
             DbParameter[] retVal = new DbParameter[] { };
 
             _query = " SELECT * FROM ( SELECT  bd.BizProcessID ,  tb.BizFlowID ,  bd.TaskID ,  st.TableName ,  tb.Type ,  st.FieldName ,  ISNULL(ref.HeaderTitle, st.FieldName) AS HeaderTitle ,  ISNULL(ref.ScreenCaption, st.FieldName) AS ScreenCaption ,  st.DataRef ,  st.DataType ,  st.Length ,  st.Prec ,  st.Scale ,  st.Sequence ,  st.ColumnNo ,  st.TableRef ,  st.FixedValue ,  st.SearchType ,  st.FormatRef ,  st.DefaultValue ,  st.SelectFunction,  st.ParamCombo ,  st.TriggerCombo ,  st.LookupFunction,  st.SearchFunction,  bd.IsReadOnly ,  bd.IsRequired ,  bd.IsVisible  FROM    PCMWFDEFBIZDATA bd " + withNoLock + " INNER JOIN PCMWFDEFTABLEBODY tb " + withNoLock + " ON bd.BizProcessID = tb.BizProcessID  AND bd.TableReference = tb.TableName  INNER JOIN SDATATABLEFIELD st " + withNoLock + " ON st.TableName = bd.TableReference  AND st.FieldName = bd.FieldID  LEFT JOIN SDATAFIELDREFTXT ref " + withNoLock + " ON st.DataRef = ref.FieldName  AND " + _token + " ) AS tbl  WHERE " + _bizprocess + " ORDER BY Sequence , FieldName ";
@@ -620,6 +632,8 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                 return _res;
 
             UserData UserPass = UserData.GetByToken(_username);
+            if (UserPass == null)
+                return _res;
             var _whereClausesGroup = new List<WhereClause>();
             _whereClausesGroup.Add(new WhereClause() { FieldName = "EmployeeID", Operator = WhereClauseOperator.Equal, TargetValue = UserPass.EmployeeID });
             var resultGroup = _dbIris.GetData("PCMWFCUSTGRUPAPPR", _whereClausesGroup);
@@ -828,9 +842,9 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             else
             {
                 _query = string.Concat(
-                   " SELECT * FROM (SELECT  DISTINCT (RC01.EmployeeID, RC01.ExternalID, RC01.FullName) AS AppIDExternalIDFullName,",
+                   " SELECT * FROM (SELECT  DISTINCT CONCAT(RC01.EmployeeID, RC01.ExternalID, RC01.FullName) AS AppIDExternalIDFullName,",
                    "   RC01.EmployeeID,",
-                   "   RC01.ExternalID",
+                   "   RC01.ExternalID,",
                    " RC01.FullName,",
                    "   RC02.ApplicantAction,",
                    "   RC02.ApplicantStatus,",
@@ -967,7 +981,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                     "  MD02.CompanyID ," +
                     "  MD02.EmployeeArea ," +
                     "  MD02.EmployeeOffice ," +
-                    "  MD02.PayrollGroup ," +
+                    "  MD02.PayrollGroup" +
                     " FROM PHRPA0001 AS MD01 " +
                     " INNER JOIN PHRPA0002 AS MD02 ON MD01.EmployeeID = MD02.EmployeeID " +
                     " AND MD02.StartDate <= '{0}' " +
@@ -1052,7 +1066,8 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             string _tableName = string.Empty;
             string[] words = _params.Split(',');
             var c = words.Count();
-            _token = words[0];
+            var _conditions = new List<DbParameter>();
+            _token = ConditionWithParameter(words[0], _conditions);
 
             for (int i = 0; i < c; i++)
             {
@@ -1061,7 +1076,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                     continue;
                 }
                 else
-                    _tableName += " AND " + words[i];
+                    _tableName += " AND " + ConditionWithParameter(words[i], _conditions);
             }
 
             int _count = _tableName.Length;
@@ -1069,7 +1084,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             _tableName = _tableName.Substring(5, _count - 5);
 
 
-            DbParameter[] param = new DbParameter[] { };
+            DbParameter[] param = _conditions.ToArray();
             DbParameter[] retVal = new DbParameter[] { };
 
             _query = " SELECT * FROM ( SELECT d.DocType " +
@@ -1592,7 +1607,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                 "DECLARE @Field1 VARCHAR(200)='" + EscapeSqlLiteral(_field1) + "'" +
                 "DECLARE @Field2 VARCHAR(200)='" + EscapeSqlLiteral(_field2) + "'" +
                 "DECLARE @Sql AS VARCHAR(MAX) " +
-                "SET @Sql = ('Select *,' + @Field1 + ' + ' + ' + ' + @Field2 + ' as ' + @Field1 + @Field2 + ' From ' + @TableName) " +
+                "SET @Sql = ('Select *,' + QUOTENAME(@Field1) + ' + ' + ' + ' + QUOTENAME(@Field2) + ' as ' + QUOTENAME(@Field1 + @Field2) + ' From ' + QUOTENAME(@TableName)) " +
                 "EXEC (@Sql)");
             var _resultPDSPAYREL = _dbIris.GetDataDictionaryByQuery(_query.ToString(), out _qDescription);
             if (_resultPDSPAYREL.Count() > 0)
@@ -2245,13 +2260,16 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             DbParameter[] retVal = new DbParameter[] { };
 
             string _query =
+            " BEGIN TRANSACTION " +
             " DECLARE @currentID VARCHAR(9)= ( SELECT CurrentID + 1 " +
-                                        "FROM   dbo.PCMBSENTERPRISENUMBERDOC " +
+                                        "FROM   dbo.PCMBSENTERPRISENUMBERDOC WITH (UPDLOCK) " +
                                         "WHERE  TableName = 'PMDMAT0001' " +
                                       ")" +
              " DECLARE @NextID VARCHAR(9)= (SELECT  RIGHT('00000000' + ISNULL(@currentID, ''), 8)) " +
 
-            "UPDATE PCMBSENTERPRISENUMBERDOC SET CurrentID = @NextID WHERE TableName = 'PMDMAT0001' ";
+            "UPDATE PCMBSENTERPRISENUMBERDOC SET CurrentID = @NextID WHERE TableName = 'PMDMAT0001' " +
+            " COMMIT TRANSACTION " +
+            " SELECT @NextID AS NextID ";
 
             string strPredicate1 = _dbIris.ConstructSQLQueryWhereClause(_whereClauses, out sqlParam);
 
@@ -2290,9 +2308,9 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
 
             string _query =
             " DECLARE @EmployeeType VARCHAR(3)= '" + EscapeSqlLiteral(_params) + "' " +
-
+            " BEGIN TRANSACTION " +
             " DECLARE @currentID VARCHAR(9)= ( SELECT LastID + 1 " +
-                                        "FROM   dbo.WIZCATNUM " +
+                                        "FROM   dbo.WIZCATNUM WITH (UPDLOCK) " +
                                         "WHERE  EmployeeType = @EmployeeType " +
                                       ") " +
              "DECLARE @NextID VARCHAR(9)= ( SELECT    RIGHT('00000000' + ISNULL(@currentID, ''), 8) " +
@@ -2300,7 +2318,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             "UPDATE  WIZCATNUM " +
             "SET     LastID = @NextID " +
             "WHERE   EmployeeType = @EmployeeType " +
-
+            " COMMIT TRANSACTION " +
             " SELECT @NextID AS NextID ";
 
             string strPredicate1 = _dbIris.ConstructSQLQueryWhereClause(_whereClauses, out sqlParam);

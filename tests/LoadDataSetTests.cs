@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using SoldeVex.PriveBex.Data.Core;
 using SoldeVex.PriveBex.Data.Element;
 using SoldeVex.PriveBex.Extensions.Data.Element.Rec;
@@ -383,7 +385,7 @@ public class LoadDataSetTests : IClassFixture<DatabaseFixture>
     public void PDSGENMAT_writes_the_next_material_number()
     {
         Insert("PCMBSENTERPRISENUMBERDOC", "TableName,CurrentID", "PMDMAT0001", "00000012", "OTHER", "00000005");
-        Assert.Empty(Data.PDSGENMAT(""));
+        Assert.Equal(List("00000013"), Col(Data.PDSGENMAT(""), "NextID"));
         Assert.Equal(List("00000005,00000013"), Col(Execute("SELECT CurrentID FROM PCMBSENTERPRISENUMBERDOC"), "CurrentID"));
     }
 
@@ -394,6 +396,14 @@ public class LoadDataSetTests : IClassFixture<DatabaseFixture>
         Assert.Equal(List("00000042"), Col(Data.PDSGENWIZCATNUM("E01"), "NextID"));
         Assert.Equal(List("00000043"), Col(Data.PDSGENWIZCATNUM("E01"), "NextID"));
         Assert.Equal(List("00000007,00000043"), Col(Execute("SELECT LastID FROM WIZCATNUM"), "LastID"));
+        // Calls at the same time each get a number of their own.
+        var start = new Barrier(8);
+        var calls = Enumerable.Range(0, 8).Select(_ => Task.Factory.StartNew(() =>
+        {
+            start.SignalAndWait();
+            return Enumerable.Range(0, 25).Select(i => Col(Data.PDSGENWIZCATNUM("E02"), "NextID").Single()).ToList();
+        }, TaskCreationOptions.LongRunning)).ToArray();
+        Assert.Equal(200, calls.SelectMany(c => c.Result).Distinct().Count());
     }
 
     [Fact]
@@ -439,6 +449,7 @@ public class LoadDataSetTests : IClassFixture<DatabaseFixture>
     {
         SeedWageTypes();
         Assert.Empty(Data.PDSINBOXCOUNT("EmployeeID[=]E001"));
+        Assert.Empty(Data.PDSINBOXCOUNT("Token[=]nosuch"));
         Assert.Empty(Data.PDSRC0007("Date[=]20261214,EmployeeID[=]E001"));
     }
 

@@ -57,6 +57,7 @@ namespace SqlServerStandIn
             connection.CreateFunction("tsql_left", (string s, int n) => s?.Substring(0, Math.Min(n, s.Length)));
             connection.CreateFunction("tsql_right", (string s, int n) => s?.Substring(s.Length - Math.Min(n, s.Length)));
             connection.CreateFunction("tsql_add", (object a, object b) => Add(a, b));
+            connection.CreateFunction("quotename", (string name) => name == null ? null : "[" + name.Replace("]", "]]") + "]");
             connection.CreateFunction("getdate", () => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
             connection.CreateFunction("format", (string date, string format) => date == null ? null : DateTime.Parse(date, CultureInfo.InvariantCulture).ToString(format, CultureInfo.InvariantCulture));
             var runner = new BatchRunner(connection);
@@ -172,6 +173,10 @@ namespace SqlServerStandIn
                     Execute(block.StatementList.Statements);
                     break;
                 case PrintStatement:
+                    break;
+                case BeginTransactionStatement:
+                    // SQLite locks the whole file: the transaction takes the write lock at once, so what it reads WITH (UPDLOCK) stays its own.
+                    NonQuery("BEGIN IMMEDIATE");
                     break;
                 case InsertStatement insert when insert.InsertSpecification.InsertSource is ExecuteInsertSource source:
                     // INSERT ... EXECUTE: the rows of the executed batch, by position.
@@ -332,7 +337,7 @@ namespace SqlServerStandIn
                     sql.Append("tsql_add(" + Translate(addition.FirstExpression) + ", " + Translate(addition.SecondExpression) + ")");
                     i = addition.LastTokenIndex;
                 }
-                else if (token.TokenType == TSqlTokenType.With && IsNoLockHint(tokens, next, out int end))
+                else if (token.TokenType == TSqlTokenType.With && IsLockHint(tokens, next, out int end))
                 {
                     i = end;
                 }
@@ -365,11 +370,12 @@ namespace SqlServerStandIn
             return sql.ToString();
         }
 
-        private static bool IsNoLockHint(IList<TSqlParserToken> tokens, int open, out int end)
+        /// <summary>WITH (NOLOCK) or WITH (UPDLOCK): SQLite locks the whole file, so the hint has nothing to add.</summary>
+        private static bool IsLockHint(IList<TSqlParserToken> tokens, int open, out int end)
         {
             int hint = Significant(tokens, open, 1);
             end = Significant(tokens, hint, 1);
-            return Is(tokens, open, TSqlTokenType.LeftParenthesis) && hint >= 0 && Is(tokens[hint], "NOLOCK") && Is(tokens, end, TSqlTokenType.RightParenthesis);
+            return Is(tokens, open, TSqlTokenType.LeftParenthesis) && hint >= 0 && (Is(tokens[hint], "NOLOCK") || Is(tokens[hint], "UPDLOCK")) && Is(tokens, end, TSqlTokenType.RightParenthesis);
         }
 
         private static int Significant(IList<TSqlParserToken> tokens, int from, int step)

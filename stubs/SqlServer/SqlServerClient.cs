@@ -30,6 +30,16 @@ namespace SqlServerStandIn
             BatchRunner.AddFunctions(this);
         }
 
+        /// <summary>As on SQL Server, a transaction that a batch left open ends with the connection, rolled back.</summary>
+        public override void Close()
+        {
+            if (State == ConnectionState.Open && SQLitePCL.raw.sqlite3_get_autocommit(Handle) == 0)
+            {
+                using (var rollback = new SqliteCommand("ROLLBACK", this)) rollback.ExecuteNonQuery();
+            }
+            base.Close();
+        }
+
         public override SqliteCommand CreateCommand() => new SqlServerCommand { Connection = this };
     }
 

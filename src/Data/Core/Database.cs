@@ -4,7 +4,7 @@ using SoldeVex.PriveBex.Data.Access;
 
 namespace SoldeVex.PriveBex.Data.Core
 {
-    /// <summary>Reads tables and queries through DbAccess, with where clauses as parameters.</summary>
+    /// <summary>Reads tables and queries through DbAccess, with where clauses as parameters and names quoted.</summary>
     public class Database : IDatabase
     {
         private readonly DbAccess dbAccess;
@@ -22,7 +22,7 @@ namespace SoldeVex.PriveBex.Data.Core
             {
                 string name = "@wc" + values.Count;
                 string symbol = WhereClause.Operators.First(o => o.Value == clause.Operator).Key;
-                conditions.Add(clause.FieldName + " " + symbol + " " + name);
+                conditions.Add(Quote(clause.FieldName) + " " + symbol + " " + name);
                 values.Add(new DbParameter { Name = name, Value = clause.TargetValue });
             }
             parameters = values.ToArray();
@@ -38,13 +38,19 @@ namespace SoldeVex.PriveBex.Data.Core
         {
             DbParameter[] parameters;
             string where = ConstructSQLQueryWhereClause(whereClauses, out parameters);
-            return Execute(parameters, "SELECT " + string.Join(", ", fields) + " FROM " + table + where);
+            return Execute(parameters, "SELECT " + string.Join(", ", fields) + " FROM " + Quote(table) + where);
         }
 
         public IEnumerable<Dictionary<string, object>> GetDataDictionaryByQuery(string query, out string description)
         {
             description = string.Empty;
             return Execute(new DbParameter[] { }, query);
+        }
+
+        /// <summary>The name as SQL Server quotes it, so that a table or field name from a params string stays a name.</summary>
+        private static string Quote(string name)
+        {
+            return "[" + name.Replace("]", "]]") + "]";
         }
 
         private List<Dictionary<string, object>> Execute(DbParameter[] parameters, string query)
