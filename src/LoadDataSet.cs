@@ -107,25 +107,24 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             _query = _params;
 
             string _empID = "";
-            string b = _params;
-            string[] words2 = b.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+            string[] words = _params.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
 
-            for (int i = 0; i < words2.Length; i++)
+            for (int i = 0; i < words.Length; i++)
             {
 
-                if (words2[i].Contains("EmployeeID"))
+                if (words[i].Contains("EmployeeID"))
                 {
-                    string _value = words2[i];
-                    _query = _query.Replace(_value.ToString(), "");
+                    string _value = words[i];
+                    _query = _query.Replace(_value, "");
 
                     int m = _value.IndexOf("[") + 1;
                     int n = _value.IndexOf("]");
-                    string _value2 = _value.Substring(m, n - m);
-                    string[] _value3 = _value.Split(new string[] { "[" + _value2 + "]" },
+                    string _operator = _value.Substring(m, n - m);
+                    string[] _parts = _value.Split(new string[] { "[" + _operator + "]" },
                     StringSplitOptions.RemoveEmptyEntries);
-                    if (_value3.Length == 2)
+                    if (_parts.Length == 2)
                     {
-                        _empID = _value3[1].ToString();
+                        _empID = _parts[1];
                     }
                 }
             }
@@ -263,8 +262,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
 
             string _query = string.Empty;
             _query = _params;
-            string a = _params;
-            string[] words = a.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+            string[] words = _params.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
 
             for (int i = 0; i < words.Length; i++)
             {
@@ -272,48 +270,48 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                 if (words[i].Contains("Token"))
                 {
                     string _value = words[i];
-                    _query = _query.Replace(_value.ToString(), "");
+                    _query = _query.Replace(_value, "");
 
                     int m = _value.IndexOf("[") + 1;
                     int n = _value.IndexOf("]");
-                    string _value2 = _value.Substring(m, n - m);
-                    string[] _value3 = _value.Split(new string[] { "[" + _value2 + "]" },
+                    string _operator = _value.Substring(m, n - m);
+                    string[] _parts = _value.Split(new string[] { "[" + _operator + "]" },
                     StringSplitOptions.RemoveEmptyEntries);
-                    if (_value3.Length == 2)
+                    if (_parts.Length == 2)
                     {
-                        _docNoEmp = _value3[1].ToString();
+                        _docNoEmp = _parts[1];
                     }
                 }
 
                 if (words[i].Contains("Date"))
                 {
                     string _value = words[i];
-                    _query = _query.Replace(_value.ToString(), "");
+                    _query = _query.Replace(_value, "");
 
                     int m = _value.IndexOf("[") + 1;
                     int n = _value.IndexOf("]");
-                    string _value2 = _value.Substring(m, n - m);
-                    string[] _value3 = _value.Split(new string[] { "[" + _value2 + "]" },
+                    string _operator = _value.Substring(m, n - m);
+                    string[] _parts = _value.Split(new string[] { "[" + _operator + "]" },
                     StringSplitOptions.RemoveEmptyEntries);
-                    if (_value3.Length == 2)
+                    if (_parts.Length == 2)
                     {
-                        _EmpPeriodDate = _value3[1].ToString();
+                        _EmpPeriodDate = _parts[1];
                     }
                 }
 
                 if (words[i].Contains("EmployeeID"))
                 {
                     string _value = words[i];
-                    _query = _query.Replace(_value.ToString(), "");
+                    _query = _query.Replace(_value, "");
 
                     int m = _value.IndexOf("[") + 1;
                     int n = _value.IndexOf("]");
-                    string _value2 = _value.Substring(m, n - m);
-                    string[] _value3 = _value.Split(new string[] { "[" + _value2 + "]" },
+                    string _operator = _value.Substring(m, n - m);
+                    string[] _parts = _value.Split(new string[] { "[" + _operator + "]" },
                     StringSplitOptions.RemoveEmptyEntries);
-                    if (_value3.Length == 2)
+                    if (_parts.Length == 2)
                     {
-                        _EmpID = _value3[1].ToString();
+                        _EmpID = _parts[1];
                     }
                 }
             }
@@ -435,8 +433,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
 
             string _query = string.Empty;
             _query = _params;
-            string a = _params;
-            string[] words = a.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+            string[] words = _params.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
 
             for (int i = 0; i < words.Length; i++)
             {
@@ -444,48 +441,48 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                 if (words[i].Contains("Token"))
                 {
                     string _value = words[i];
-                    _query = _query.Replace(_value.ToString(), "");
+                    _query = _query.Replace(_value, "");
 
                     int m = _value.IndexOf("[") + 1;
                     int n = _value.IndexOf("]");
-                    string _value2 = _value.Substring(m, n - m);
-                    string[] _value3 = _value.Split(new string[] { "[" + _value2 + "]" },
+                    string _operator = _value.Substring(m, n - m);
+                    string[] _parts = _value.Split(new string[] { "[" + _operator + "]" },
                     StringSplitOptions.RemoveEmptyEntries);
-                    if (_value3.Length == 2)
+                    if (_parts.Length == 2)
                     {
-                        _docNoEmp = _value3[1].ToString();
+                        _docNoEmp = _parts[1];
                     }
                 }
 
                 if (words[i].Contains("Date"))
                 {
                     string _value = words[i];
-                    _query = _query.Replace(_value.ToString(), "");
+                    _query = _query.Replace(_value, "");
 
                     int m = _value.IndexOf("[") + 1;
                     int n = _value.IndexOf("]");
-                    string _value2 = _value.Substring(m, n - m);
-                    string[] _value3 = _value.Split(new string[] { "[" + _value2 + "]" },
+                    string _operator = _value.Substring(m, n - m);
+                    string[] _parts = _value.Split(new string[] { "[" + _operator + "]" },
                     StringSplitOptions.RemoveEmptyEntries);
-                    if (_value3.Length == 2)
+                    if (_parts.Length == 2)
                     {
-                        _EmpPeriodDate = _value3[1].ToString();
+                        _EmpPeriodDate = _parts[1];
                     }
                 }
 
                 if (words[i].Contains("EmployeeID"))
                 {
                     string _value = words[i];
-                    _query = _query.Replace(_value.ToString(), "");
+                    _query = _query.Replace(_value, "");
 
                     int m = _value.IndexOf("[") + 1;
                     int n = _value.IndexOf("]");
-                    string _value2 = _value.Substring(m, n - m);
-                    string[] _value3 = _value.Split(new string[] { "[" + _value2 + "]" },
+                    string _operator = _value.Substring(m, n - m);
+                    string[] _parts = _value.Split(new string[] { "[" + _operator + "]" },
                     StringSplitOptions.RemoveEmptyEntries);
-                    if (_value3.Length == 2)
+                    if (_parts.Length == 2)
                     {
-                        _EmpID = _value3[1].ToString();
+                        _EmpID = _parts[1];
                     }
                 }
             }
@@ -605,8 +602,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
 
             _query = _params;
 
-            string a = _params;
-            string[] words = a.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+            string[] words = _params.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
 
             for (int i = 0; i < words.Length; i++)
             {
@@ -614,16 +610,16 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                 if (words[i].Contains("Token"))
                 {
                     string _value = words[i];
-                    _query = _query.Replace(_value.ToString(), "");
+                    _query = _query.Replace(_value, "");
 
                     int m = _value.IndexOf("[") + 1;
                     int n = _value.IndexOf("]");
-                    string _value2 = _value.Substring(m, n - m);
-                    string[] _value3 = _value.Split(new string[] { "[" + _value2 + "]" },
+                    string _operator = _value.Substring(m, n - m);
+                    string[] _parts = _value.Split(new string[] { "[" + _operator + "]" },
                     StringSplitOptions.RemoveEmptyEntries);
-                    if (_value3.Length == 2)
+                    if (_parts.Length == 2)
                     {
-                        _username = _value3[1].ToString();
+                        _username = _parts[1];
                     }
                 }
             }
@@ -757,8 +753,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             string _params2 = string.Empty;
             _params2 = _params;
             string tableName = "";
-            string a = _params;
-            string[] words = a.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+            string[] words = _params.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
 
             for (int i = 0; i < words.Length; i++)
             {
@@ -766,16 +761,16 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                 if (words[i].Contains("TableName"))
                 {
                     string _value = words[i];
-                    _params2 = _params2.Replace(_value.ToString(), "");
+                    _params2 = _params2.Replace(_value, "");
 
                     int m = _value.IndexOf("[") + 1;
                     int n = _value.IndexOf("]");
-                    string _value2 = _value.Substring(m, n - m);
-                    string[] _value3 = _value.Split(new string[] { "[" + _value2 + "]" },
+                    string _operator = _value.Substring(m, n - m);
+                    string[] _parts = _value.Split(new string[] { "[" + _operator + "]" },
                     StringSplitOptions.RemoveEmptyEntries);
-                    if (_value3.Length == 2)
+                    if (_parts.Length == 2)
                     {
-                        tableName = _value3[1].ToString();
+                        tableName = _parts[1];
                     }
                 }
             }
