@@ -59,12 +59,12 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
 
             string _query = string.Empty;
             string _qDescription = string.Empty;
-            string _token = string.Empty;
-            string _bizprocess = string.Empty;
+            string _textCondition = string.Empty;
+            string _resultConditions = string.Empty;
             string[] words = _params.Split(',');
             var c = words.Count();
             var _conditions = new List<DbParameter>();
-            _token = ConditionWithParameter(words[0], _conditions);
+            _textCondition = ConditionWithParameter(words[0], _conditions);
 
             for (int i = 0; i < c; i++)
             {
@@ -73,18 +73,16 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                     continue;
                 }
                 else
-                    _bizprocess += " AND " + ConditionWithParameter(words[i], _conditions);
+                    _resultConditions += " AND " + ConditionWithParameter(words[i], _conditions);
             }
 
-            int _count = _bizprocess.Length;
-
-            _bizprocess = _bizprocess.Substring(5, _count - 5);
+            _resultConditions = _resultConditions.Substring(5);
 
 
             DbParameter[] param = _conditions.ToArray();
             DbParameter[] retVal = new DbParameter[] { };
 
-            _query = " SELECT * FROM ( SELECT  bd.BizProcessID ,  tb.BizFlowID ,  bd.TaskID ,  st.TableName ,  tb.Type ,  st.FieldName ,  ISNULL(ref.HeaderTitle, st.FieldName) AS HeaderTitle ,  ISNULL(ref.ScreenCaption, st.FieldName) AS ScreenCaption ,  st.DataRef ,  st.DataType ,  st.Length ,  st.Prec ,  st.Scale ,  st.Sequence ,  st.ColumnNo ,  st.TableRef ,  st.FixedValue ,  st.SearchType ,  st.FormatRef ,  st.DefaultValue ,  st.SelectFunction,  st.ParamCombo ,  st.TriggerCombo ,  st.LookupFunction,  st.SearchFunction,  bd.IsReadOnly ,  bd.IsRequired ,  bd.IsVisible  FROM    PCMWFDEFBIZDATA bd " + withNoLock + " INNER JOIN PCMWFDEFTABLEBODY tb " + withNoLock + " ON bd.BizProcessID = tb.BizProcessID  AND bd.TableReference = tb.TableName  INNER JOIN SDATATABLEFIELD st " + withNoLock + " ON st.TableName = bd.TableReference  AND st.FieldName = bd.FieldID  LEFT JOIN SDATAFIELDREFTXT ref " + withNoLock + " ON st.DataRef = ref.FieldName  AND " + _token + " ) AS tbl  WHERE " + _bizprocess + " ORDER BY Sequence , FieldName ";
+            _query = " SELECT * FROM ( SELECT  bd.BizProcessID ,  tb.BizFlowID ,  bd.TaskID ,  st.TableName ,  tb.Type ,  st.FieldName ,  ISNULL(ref.HeaderTitle, st.FieldName) AS HeaderTitle ,  ISNULL(ref.ScreenCaption, st.FieldName) AS ScreenCaption ,  st.DataRef ,  st.DataType ,  st.Length ,  st.Prec ,  st.Scale ,  st.Sequence ,  st.ColumnNo ,  st.TableRef ,  st.FixedValue ,  st.SearchType ,  st.FormatRef ,  st.DefaultValue ,  st.SelectFunction,  st.ParamCombo ,  st.TriggerCombo ,  st.LookupFunction,  st.SearchFunction,  bd.IsReadOnly ,  bd.IsRequired ,  bd.IsVisible  FROM    PCMWFDEFBIZDATA bd " + withNoLock + " INNER JOIN PCMWFDEFTABLEBODY tb " + withNoLock + " ON bd.BizProcessID = tb.BizProcessID  AND bd.TableReference = tb.TableName  INNER JOIN SDATATABLEFIELD st " + withNoLock + " ON st.TableName = bd.TableReference  AND st.FieldName = bd.FieldID  LEFT JOIN SDATAFIELDREFTXT ref " + withNoLock + " ON st.DataRef = ref.FieldName  AND " + _textCondition + " ) AS tbl  WHERE " + _resultConditions + " ORDER BY Sequence , FieldName ";
             _res = dbAccess.ExecuteToDictionary(param, ref retVal, _query, ref _qDescription);
 
             return _res;
@@ -243,7 +241,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
         {
             IDatabase _dbIris = DatabaseFactory.Create();
             var _res = new List<Dictionary<string, object>>();
-            string _docNoEmp = string.Empty;
+            string _token = string.Empty;
 
             string _qDescription = string.Empty;
             StringBuilder _qSP = new StringBuilder();
@@ -279,7 +277,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                     StringSplitOptions.RemoveEmptyEntries);
                     if (_parts.Length == 2)
                     {
-                        _docNoEmp = _parts[1];
+                        _token = _parts[1];
                     }
                 }
 
@@ -316,10 +314,10 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                 }
             }
 
-            if (string.IsNullOrWhiteSpace(_docNoEmp))
+            if (string.IsNullOrWhiteSpace(_token))
                 return _res;
 
-            UserData ShiftUser = UserData.GetByToken(_docNoEmp);
+            UserData ShiftUser = UserData.GetByToken(_token);
             var _whereClauses = new List<WhereClause>();
             _whereClauses = DictionaryData.Instance.GetWhereClauseByString(_query);
 
@@ -414,7 +412,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
         {
             IDatabase _dbIris = DatabaseFactory.Create();
             var _res = new List<Dictionary<string, object>>();
-            string _docNoEmp = string.Empty;
+            string _token = string.Empty;
 
             string _qDescription = string.Empty;
             StringBuilder _qSP = new StringBuilder();
@@ -450,7 +448,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                     StringSplitOptions.RemoveEmptyEntries);
                     if (_parts.Length == 2)
                     {
-                        _docNoEmp = _parts[1];
+                        _token = _parts[1];
                     }
                 }
 
@@ -487,10 +485,10 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                 }
             }
 
-            if (string.IsNullOrWhiteSpace(_docNoEmp))
+            if (string.IsNullOrWhiteSpace(_token))
                 return _res;
 
-            UserData ShiftUser = UserData.GetByToken(_docNoEmp);
+            UserData ShiftUser = UserData.GetByToken(_token);
             var _whereClauses = new List<WhereClause>();
             _whereClauses = DictionaryData.Instance.GetWhereClauseByString(_query);
 
@@ -597,7 +595,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             string position = string.Empty;
             string _dateTimeNow = DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Now);
 
-            string _username = string.Empty;
+            string _token = string.Empty;
             string _query = string.Empty;
 
             _query = _params;
@@ -619,19 +617,19 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                     StringSplitOptions.RemoveEmptyEntries);
                     if (_parts.Length == 2)
                     {
-                        _username = _parts[1];
+                        _token = _parts[1];
                     }
                 }
             }
 
-            if (string.IsNullOrWhiteSpace(_username))
+            if (string.IsNullOrWhiteSpace(_token))
                 return _res;
 
-            UserData UserPass = UserData.GetByToken(_username);
-            if (UserPass == null)
+            UserData _user = UserData.GetByToken(_token);
+            if (_user == null)
                 return _res;
             var _whereClausesGroup = new List<WhereClause>();
-            _whereClausesGroup.Add(new WhereClause() { FieldName = "EmployeeID", Operator = WhereClauseOperator.Equal, TargetValue = UserPass.EmployeeID });
+            _whereClausesGroup.Add(new WhereClause() { FieldName = "EmployeeID", Operator = WhereClauseOperator.Equal, TargetValue = _user.EmployeeID });
             var resultGroup = _dbIris.GetData("PCMWFCUSTGRUPAPPR", _whereClausesGroup);
             var _group = new List<string>();
             foreach (var _res2 in resultGroup)
@@ -640,7 +638,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             }
 
             var _where = new List<WhereClause>();
-            _where.Add(new WhereClause() { FieldName = "EmployeeID", Operator = WhereClauseOperator.Equal, TargetValue = UserPass.EmployeeID.ToString() });
+            _where.Add(new WhereClause() { FieldName = "EmployeeID", Operator = WhereClauseOperator.Equal, TargetValue = _user.EmployeeID.ToString() });
             _where.Add(new WhereClause() { FieldName = "StartDate", Operator = WhereClauseOperator.LessThanOrEqual, TargetValue = _dateTimeNow.ToString() });
             _where.Add(new WhereClause() { FieldName = "EndDate", Operator = WhereClauseOperator.GreaterThanOrEqual, TargetValue = _dateTimeNow.ToString() });
             var resultEmpPosition = _dbIris.GetData("PHRPA0002", _where).FirstOrDefault();
@@ -651,7 +649,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             StringBuilder _qSP = new StringBuilder();
             _qSP.Append(" SELECT DISTINCT COUNT(*) CountInbox FROM dbo.PCMWFRUNPIC runpic ");
             _qSP.Append(" WHERE  ( runpic.IsExecute = '0' OR runpic.IsExecute IS NULL ) ");
-            _qSP.AppendFormat(" AND ( ( runpic.PICUser = '{0}' OR runpic.PICEmpID = '{1}' ) ", EscapeSqlLiteral(UserPass.UserName), EscapeSqlLiteral(UserPass.EmployeeID));
+            _qSP.AppendFormat(" AND ( ( runpic.PICUser = '{0}' OR runpic.PICEmpID = '{1}' ) ", EscapeSqlLiteral(_user.UserName), EscapeSqlLiteral(_user.EmployeeID));
             if (!string.IsNullOrWhiteSpace(position))
                 _qSP.AppendFormat(" OR (runpic.PICPosition != '' AND runpic.PICPosition = '{0}' ) ", EscapeSqlLiteral(position));
             foreach (var _item in _group)
@@ -1057,12 +1055,12 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
 
             string _query = string.Empty;
             string _qDescription = string.Empty;
-            string _token = string.Empty;
-            string _tableName = string.Empty;
+            string _textCondition = string.Empty;
+            string _resultConditions = string.Empty;
             string[] words = _params.Split(',');
             var c = words.Count();
             var _conditions = new List<DbParameter>();
-            _token = ConditionWithParameter(words[0], _conditions);
+            _textCondition = ConditionWithParameter(words[0], _conditions);
 
             for (int i = 0; i < c; i++)
             {
@@ -1071,12 +1069,10 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                     continue;
                 }
                 else
-                    _tableName += " AND " + ConditionWithParameter(words[i], _conditions);
+                    _resultConditions += " AND " + ConditionWithParameter(words[i], _conditions);
             }
 
-            int _count = _tableName.Length;
-
-            _tableName = _tableName.Substring(5, _count - 5);
+            _resultConditions = _resultConditions.Substring(5);
 
 
             DbParameter[] param = _conditions.ToArray();
@@ -1130,9 +1126,9 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                                        " AND fc.ACTIVE = '1'" +
                                        " LEFT JOIN SDATAFIELDREFTXT ref " + withNoLock +
                                        "ON f.DataRef = ref.FieldName" +
-                                       " AND " + _token +
+                                       " AND " + _textCondition +
           " ) AS tbl " +
-          " WHERE " + _tableName + " ORDER BY Sequence " +
+          " WHERE " + _resultConditions + " ORDER BY Sequence " +
           ",FieldName ";
             _result = dbAccess.ExecuteToDictionary(param, ref retVal, _query, ref _qDescription);
 
@@ -1575,10 +1571,10 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                 "DECLARE @EmployeeEnd VARCHAR(8)='" + EscapeSqlLiteral(_employeeEnd) + "'" +
                 "DECLARE @Period VARCHAR(8)='" + EscapeSqlLiteral(_period) + "'" +
                 "EXEC CEKPAYMENTUPTO @EmployeeStart, @EmployeeEnd, @Period");
-            var _resultPDSPAYREL = _dbIris.GetDataDictionaryByQuery(_query.ToString(), out _qDescription);
-            if (_resultPDSPAYREL.Count() > 0)
+            var _resultPaymentUpTo = _dbIris.GetDataDictionaryByQuery(_query.ToString(), out _qDescription);
+            if (_resultPaymentUpTo.Count() > 0)
             {
-                _result = _resultPDSPAYREL.ToList();
+                _result = _resultPaymentUpTo.ToList();
             }
 
             return _result;
@@ -1604,10 +1600,10 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                 "DECLARE @Sql AS VARCHAR(MAX) " +
                 "SET @Sql = ('Select *,' + QUOTENAME(@Field1) + ' + ' + ' + ' + QUOTENAME(@Field2) + ' as ' + QUOTENAME(@Field1 + @Field2) + ' From ' + QUOTENAME(@TableName)) " +
                 "EXEC (@Sql)");
-            var _resultPDSPAYREL = _dbIris.GetDataDictionaryByQuery(_query.ToString(), out _qDescription);
-            if (_resultPDSPAYREL.Count() > 0)
+            var _resultCombineCombo = _dbIris.GetDataDictionaryByQuery(_query.ToString(), out _qDescription);
+            if (_resultCombineCombo.Count() > 0)
             {
-                _result = _resultPDSPAYREL.ToList();
+                _result = _resultCombineCombo.ToList();
             }
 
             return _result;
@@ -2394,10 +2390,10 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                 "         head.DocDate , " +
                 "         head.PostingDate ");
 
-            var _resultPayroll = _dbIris.GetDataDictionaryByQuery(_query.ToString(), out _qDescription);
-            if (_resultPayroll.Count() > 0)
+            var _resultMassPosting = _dbIris.GetDataDictionaryByQuery(_query.ToString(), out _qDescription);
+            if (_resultMassPosting.Count() > 0)
             {
-                _result = _resultPayroll.ToList();
+                _result = _resultMassPosting.ToList();
             }
 
             return _result;
