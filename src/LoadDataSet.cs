@@ -206,9 +206,9 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                 _qSP.Append(strPredicate1);
             }
 
-            string _qDescription2 = string.Empty;
+            string _qDescription = string.Empty;
 
-            _res = dbAccess.ExecuteToDictionary(sqlParam, ref retVal, _qSP.ToString(), ref _qDescription2);
+            _res = dbAccess.ExecuteToDictionary(sqlParam, ref retVal, _qSP.ToString(), ref _qDescription);
             return _res;
 
         }
@@ -230,9 +230,9 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             DbParameter[] sqlParam = new DbParameter[] { };
             DbParameter[] retVal = new DbParameter[] { };
 
-            string _qDescription2 = string.Empty;
+            string _qDescription = string.Empty;
 
-            _res = dbAccess.ExecuteToDictionary(sqlParam, ref retVal, _qSP.ToString(), ref _qDescription2);
+            _res = dbAccess.ExecuteToDictionary(sqlParam, ref retVal, _qSP.ToString(), ref _qDescription);
             return _res;
 
         }
@@ -350,7 +350,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                 _payrollClass = _firstPayroll["PayrollClass"].ToString();
                 _payrollGrade = _firstPayroll["PayrollGrade"].ToString();
 
-                string _query2 = string.Format(
+                string _queryWageType = string.Format(
                                     "SELECT  * " +
                                     "FROM    ( SELECT  cs.TableName , " +
                                                   "  c300.WageTypeDefinition as WageType , " +
@@ -390,7 +390,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
 
 
                 string strPredicate1 = _dbIris.ConstructSQLQueryWhereClause(_whereClauses, out param);
-                _qSP.Append(_query2);
+                _qSP.Append(_queryWageType);
 
 
                 if (_whereClauses.Count > 0)
@@ -521,7 +521,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                 _payrollClass = _firstPayroll["PayrollClass"].ToString();
                 _payrollGrade = _firstPayroll["PayrollGrade"].ToString();
 
-                string _query2 = string.Format(
+                string _queryWageType = string.Format(
                                     "SELECT  * " +
                                     "FROM    ( SELECT  cs.TableName , " +
                                                   "  c300.WageTypeDefinition as WageType , " +
@@ -559,7 +559,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
 
 
                 string strPredicate1 = _dbIris.ConstructSQLQueryWhereClause(_whereClauses, out param);
-                _qSP.Append(_query2);
+                _qSP.Append(_queryWageType);
 
 
                 if (_whereClauses.Count > 0)
@@ -748,8 +748,8 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             List<Dictionary<string, object>> _res = new List<Dictionary<string, object>>();
             IDatabase _dbIris = DatabaseFactory.Create();
 
-            string _params2 = string.Empty;
-            _params2 = _params;
+            string _query = string.Empty;
+            _query = _params;
             string tableName = "";
             string[] words = _params.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
 
@@ -759,7 +759,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                 if (words[i].Contains("TableName"))
                 {
                     string _value = words[i];
-                    _params2 = _params2.Replace(_value, "");
+                    _query = _query.Replace(_value, "");
 
                     int m = _value.IndexOf("[") + 1;
                     int n = _value.IndexOf("]");
@@ -778,7 +778,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
 
             _field.Add("MAX(HeaderSequence) AS HeaderSequence");
             List<WhereClause> _whereClauses = new List<WhereClause>();
-            _whereClauses = DictionaryData.Instance.GetWhereClauseByString(_params2);
+            _whereClauses = DictionaryData.Instance.GetWhereClauseByString(_query);
 
             _res = _dbIris.GetData(tableName, _field, _whereClauses).ToList();
             return _res;
