@@ -335,7 +335,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
 
 
 
-            var _resultPayroll = _dbIris.GetDataDictionaryByQuery(_queryPayroll.ToString(), out _qDescription);
+            var _resultPayroll = _dbIris.GetDataDictionaryByQuery(_queryPayroll, out _qDescription);
             var _firstPayroll = _resultPayroll.FirstOrDefault();
 
             string _payrollType = "";
@@ -506,7 +506,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
 
 
 
-            var _resultPayroll = _dbIris.GetDataDictionaryByQuery(_queryPayroll.ToString(), out _qDescription);
+            var _resultPayroll = _dbIris.GetDataDictionaryByQuery(_queryPayroll, out _qDescription);
             var _firstPayroll = _resultPayroll.FirstOrDefault();
 
             string _payrollType = "";
@@ -638,9 +638,9 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             }
 
             var _where = new List<WhereClause>();
-            _where.Add(new WhereClause() { FieldName = "EmployeeID", Operator = WhereClauseOperator.Equal, TargetValue = _user.EmployeeID.ToString() });
-            _where.Add(new WhereClause() { FieldName = "StartDate", Operator = WhereClauseOperator.LessThanOrEqual, TargetValue = _dateTimeNow.ToString() });
-            _where.Add(new WhereClause() { FieldName = "EndDate", Operator = WhereClauseOperator.GreaterThanOrEqual, TargetValue = _dateTimeNow.ToString() });
+            _where.Add(new WhereClause() { FieldName = "EmployeeID", Operator = WhereClauseOperator.Equal, TargetValue = _user.EmployeeID });
+            _where.Add(new WhereClause() { FieldName = "StartDate", Operator = WhereClauseOperator.LessThanOrEqual, TargetValue = _dateTimeNow });
+            _where.Add(new WhereClause() { FieldName = "EndDate", Operator = WhereClauseOperator.GreaterThanOrEqual, TargetValue = _dateTimeNow });
             var resultEmpPosition = _dbIris.GetData("PHRPA0002", _where).FirstOrDefault();
             if (resultEmpPosition != null)
                 position = !string.IsNullOrWhiteSpace(resultEmpPosition["Position"].ToString()) ? resultEmpPosition["Position"].ToString() : "";
@@ -920,7 +920,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             string _query = "SELECT DISTINCT o.ObjectClass, o.ObjectClassDescription AS ObjectDescription "+
                             "FROM PCMEPORMOBJ o " +
                             " INNER JOIN PCMEPORMMDLIST m ON o.ObjectClass = m.ObjectClass ";
-            _res = _dbIris.GetDataDictionaryByQuery(_query.ToString(), out _qDescription).ToList();
+            _res = _dbIris.GetDataDictionaryByQuery(_query, out _qDescription).ToList();
 
 
 
@@ -1431,14 +1431,14 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             _whereClauses = DictionaryData.Instance.GetWhereClauseByString(_params);
             List<Dictionary<string, object>> _result = new List<Dictionary<string, object>>();
 
-            string _country = _whereClauses.Where(x => x.FieldName == "Country").ToList().FirstOrDefault().TargetValue.ToString();
-            string _workScheduleType = _whereClauses.Where(x => x.FieldName == "WorkScheduleType").ToList().FirstOrDefault().TargetValue.ToString();
-            string _startDate = _whereClauses.Where(x => x.FieldName == "StartDate").ToList().FirstOrDefault().TargetValue.ToString();
-            string _endDate = _whereClauses.Where(x => x.FieldName == "EndDate").ToList().FirstOrDefault().TargetValue.ToString();
+            string _country = _whereClauses.Where(x => x.FieldName == "Country").FirstOrDefault().TargetValue.ToString();
+            string _workScheduleType = _whereClauses.Where(x => x.FieldName == "WorkScheduleType").FirstOrDefault().TargetValue.ToString();
+            string _startDate = _whereClauses.Where(x => x.FieldName == "StartDate").FirstOrDefault().TargetValue.ToString();
+            string _endDate = _whereClauses.Where(x => x.FieldName == "EndDate").FirstOrDefault().TargetValue.ToString();
 
             string dateToday = DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Now);
 
-            string _query = string.Format(
+            string _query =
                 "DECLARE @Country VARCHAR(20)='" + EscapeSqlLiteral(_country) + "' " +
                 "DECLARE @WorkScheduleType VARCHAR(20)='" + EscapeSqlLiteral(_workScheduleType) + "' " +
                 "DECLARE @StartDate VARCHAR(8)='" + EscapeSqlLiteral(_startDate) + "' " +
@@ -1457,9 +1457,9 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                 "WHERE   WS.WorkScheduleType = @WorkScheduleType " +
                         "AND WS.DateSpecified >= @StartDate " +
                         "AND WS.DateSpecified <= @EndDate " +
-                        "AND Country = @Country");
+                        "AND Country = @Country";
 
-            var _resultPHRTMWSCAL = _dbIris.GetDataDictionaryByQuery(_query.ToString(), out _qDescription);
+            var _resultPHRTMWSCAL = _dbIris.GetDataDictionaryByQuery(_query, out _qDescription);
             if (_resultPHRTMWSCAL.Count() > 0)
             {
                 _result = _resultPHRTMWSCAL.ToList();
@@ -1477,12 +1477,12 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             _whereClauses = DictionaryData.Instance.GetWhereClauseByString(_params);
             List<Dictionary<string, object>> _result = new List<Dictionary<string, object>>();
 
-            string _job = _whereClauses.Where(x => x.FieldName == "Job").ToList().FirstOrDefault().TargetValue.ToString();
-            string _employeeOffice = _whereClauses.Where(x => x.FieldName == "EmployeeOffice").ToList().FirstOrDefault().TargetValue.ToString();
+            string _job = _whereClauses.Where(x => x.FieldName == "Job").FirstOrDefault().TargetValue.ToString();
+            string _employeeOffice = _whereClauses.Where(x => x.FieldName == "EmployeeOffice").FirstOrDefault().TargetValue.ToString();
 
             string dateToday = DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Now);
 
-            string _query = string.Format(
+            string _query =
                 "DECLARE @Job VARCHAR(18)='" + EscapeSqlLiteral(_job) + "' " +
                 "DECLARE @EmployeeOffice VARCHAR(18) ='" + EscapeSqlLiteral(_employeeOffice) + "' " +
                 "DECLARE @Now VARCHAR(8) ='" + dateToday + "' " +
@@ -1508,8 +1508,8 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                         " OR @EmployeeOffice = '') " +
                         "AND ( pa02.Job = @Job " +
                         "OR @Job = '') " +
-                        "AND pa02.EmployeeStatus = '01' ");
-            var _resultEMPLCALENDER = _dbIris.GetDataDictionaryByQuery(_query.ToString(), out _qDescription);
+                        "AND pa02.EmployeeStatus = '01' ";
+            var _resultEMPLCALENDER = _dbIris.GetDataDictionaryByQuery(_query, out _qDescription);
             if (_resultEMPLCALENDER.Count() > 0)
             {
                 _result = _resultEMPLCALENDER.ToList();
@@ -1526,13 +1526,13 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             _whereClauses = DictionaryData.Instance.GetWhereClauseByString(_params);
             List<Dictionary<string, object>> _result = new List<Dictionary<string, object>>();
 
-            string _employeeStart = _whereClauses.Where(x => x.FieldName == "EmployeeStart").ToList().FirstOrDefault().TargetValue.ToString();
-            string _employeeEnd = _whereClauses.Where(x => x.FieldName == "EmployeeEnd").ToList().FirstOrDefault().TargetValue.ToString();
-            string _payrollGroup = _whereClauses.Where(x => x.FieldName == "PayrollGroup").ToList().FirstOrDefault().TargetValue.ToString();
+            string _employeeStart = _whereClauses.Where(x => x.FieldName == "EmployeeStart").FirstOrDefault().TargetValue.ToString();
+            string _employeeEnd = _whereClauses.Where(x => x.FieldName == "EmployeeEnd").FirstOrDefault().TargetValue.ToString();
+            string _payrollGroup = _whereClauses.Where(x => x.FieldName == "PayrollGroup").FirstOrDefault().TargetValue.ToString();
 
             string dateToday = DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Now);
 
-            string _query = string.Format(
+            string _query =
                 "DECLARE @EmployeeStart VARCHAR(8)='" + EscapeSqlLiteral(_employeeStart) + "' " +
                 "DECLARE @EmployeeEnd VARCHAR(8)='" + EscapeSqlLiteral(_employeeEnd) + "' " +
                 "DECLARE @PayrollGroup VARCHAR(8)='" + EscapeSqlLiteral(_payrollGroup) + "' " +
@@ -1543,8 +1543,8 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                         "AND PA02.EmployeeID <= @EmployeeEnd " +
                         "AND PA02.PayrollGroup = @PayrollGroup " +
                         "AND PA02.StartDate <= @now " +
-                        "AND PA02.EndDate >= @now ");
-            var _resultPDSPAYREL = _dbIris.GetDataDictionaryByQuery(_query.ToString(), out _qDescription);
+                        "AND PA02.EndDate >= @now ";
+            var _resultPDSPAYREL = _dbIris.GetDataDictionaryByQuery(_query, out _qDescription);
             if (_resultPDSPAYREL.Count() > 0)
             {
                 _result = _resultPDSPAYREL.ToList();
@@ -1561,17 +1561,17 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             _whereClauses = DictionaryData.Instance.GetWhereClauseByString(_params);
             List<Dictionary<string, object>> _result = new List<Dictionary<string, object>>();
 
-            string _employeeStart = _whereClauses.Where(x => x.FieldName == "EmployeeStart").ToList().FirstOrDefault().TargetValue.ToString();
-            string _employeeEnd = _whereClauses.Where(x => x.FieldName == "EmployeeEnd").ToList().FirstOrDefault().TargetValue.ToString();
-            string _period = _whereClauses.Where(x => x.FieldName == "PayrollPeriod").ToList().FirstOrDefault().TargetValue.ToString();
+            string _employeeStart = _whereClauses.Where(x => x.FieldName == "EmployeeStart").FirstOrDefault().TargetValue.ToString();
+            string _employeeEnd = _whereClauses.Where(x => x.FieldName == "EmployeeEnd").FirstOrDefault().TargetValue.ToString();
+            string _period = _whereClauses.Where(x => x.FieldName == "PayrollPeriod").FirstOrDefault().TargetValue.ToString();
             string dateToday = DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Now);
 
-            string _query = string.Format(
+            string _query =
                 "DECLARE @EmployeeStart VARCHAR(8) ='" + EscapeSqlLiteral(_employeeStart) + "'" +
                 "DECLARE @EmployeeEnd VARCHAR(8)='" + EscapeSqlLiteral(_employeeEnd) + "'" +
                 "DECLARE @Period VARCHAR(8)='" + EscapeSqlLiteral(_period) + "'" +
-                "EXEC CEKPAYMENTUPTO @EmployeeStart, @EmployeeEnd, @Period");
-            var _resultPaymentUpTo = _dbIris.GetDataDictionaryByQuery(_query.ToString(), out _qDescription);
+                "EXEC CEKPAYMENTUPTO @EmployeeStart, @EmployeeEnd, @Period";
+            var _resultPaymentUpTo = _dbIris.GetDataDictionaryByQuery(_query, out _qDescription);
             if (_resultPaymentUpTo.Count() > 0)
             {
                 _result = _resultPaymentUpTo.ToList();
@@ -1588,19 +1588,19 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             _whereClauses = DictionaryData.Instance.GetWhereClauseByString(_params);
             List<Dictionary<string, object>> _result = new List<Dictionary<string, object>>();
 
-            string _tableName = _whereClauses.Where(x => x.FieldName == "TableName").ToList().FirstOrDefault().TargetValue.ToString();
-            string _field1 = _whereClauses.Where(x => x.FieldName == "Field1").ToList().FirstOrDefault().TargetValue.ToString();
-            string _field2 = _whereClauses.Where(x => x.FieldName == "Field2").ToList().FirstOrDefault().TargetValue.ToString();
+            string _tableName = _whereClauses.Where(x => x.FieldName == "TableName").FirstOrDefault().TargetValue.ToString();
+            string _field1 = _whereClauses.Where(x => x.FieldName == "Field1").FirstOrDefault().TargetValue.ToString();
+            string _field2 = _whereClauses.Where(x => x.FieldName == "Field2").FirstOrDefault().TargetValue.ToString();
             string dateToday = DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Now);
 
-            string _query = string.Format(
+            string _query =
                 "DECLARE @TableName VARCHAR(max) ='" + EscapeSqlLiteral(_tableName) + "'" +
                 "DECLARE @Field1 VARCHAR(200)='" + EscapeSqlLiteral(_field1) + "'" +
                 "DECLARE @Field2 VARCHAR(200)='" + EscapeSqlLiteral(_field2) + "'" +
                 "DECLARE @Sql AS VARCHAR(MAX) " +
                 "SET @Sql = ('Select *,' + QUOTENAME(@Field1) + ' + ' + ' + ' + QUOTENAME(@Field2) + ' as ' + QUOTENAME(@Field1 + @Field2) + ' From ' + QUOTENAME(@TableName)) " +
-                "EXEC (@Sql)");
-            var _resultCombineCombo = _dbIris.GetDataDictionaryByQuery(_query.ToString(), out _qDescription);
+                "EXEC (@Sql)";
+            var _resultCombineCombo = _dbIris.GetDataDictionaryByQuery(_query, out _qDescription);
             if (_resultCombineCombo.Count() > 0)
             {
                 _result = _resultCombineCombo.ToList();
@@ -2332,7 +2332,7 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             List<Dictionary<string, object>> _result = new List<Dictionary<string, object>>();
             string[] _paramsSplit = _params.Split(',');//0=StartDate,1=EndDate,2=PostingDateFrom,3=PostingDateTo,4=CompanyID,5=DocType
 
-            string _query = string.Format(
+            string _query =
                 " DECLARE @StartDate VARCHAR(8) = '" + EscapeSqlLiteral(_paramsSplit[0]) + "' " +
                 " DECLARE @EndDate VARCHAR(8) = '" + EscapeSqlLiteral(_paramsSplit[1]) + "' " +
                 " DECLARE @PostingDateFrom VARCHAR(8) = '" + EscapeSqlLiteral(_paramsSplit[2]) + "' " +
@@ -2388,9 +2388,9 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
                 "         head.DocType , " +
                 "         head.Description , " +
                 "         head.DocDate , " +
-                "         head.PostingDate ");
+                "         head.PostingDate ";
 
-            var _resultMassPosting = _dbIris.GetDataDictionaryByQuery(_query.ToString(), out _qDescription);
+            var _resultMassPosting = _dbIris.GetDataDictionaryByQuery(_query, out _qDescription);
             if (_resultMassPosting.Count() > 0)
             {
                 _result = _resultMassPosting.ToList();
