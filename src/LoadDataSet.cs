@@ -317,7 +317,6 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             if (string.IsNullOrWhiteSpace(_token))
                 return _res;
 
-            UserData ShiftUser = UserData.GetByToken(_token);
             var _whereClauses = new List<WhereClause>();
             _whereClauses = DictionaryData.Instance.GetWhereClauseByString(_query);
 
@@ -488,7 +487,6 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             if (string.IsNullOrWhiteSpace(_token))
                 return _res;
 
-            UserData ShiftUser = UserData.GetByToken(_token);
             var _whereClauses = new List<WhereClause>();
             _whereClauses = DictionaryData.Instance.GetWhereClauseByString(_query);
 
@@ -591,7 +589,6 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             List<Dictionary<string, object>> _res = new List<Dictionary<string, object>>();
 
             IDatabase _dbIris = DatabaseFactory.Create();
-            string CountInbox = "0";
             string position = string.Empty;
             string _dateTimeNow = DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Now);
 
