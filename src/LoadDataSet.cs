@@ -629,9 +629,9 @@ namespace SoldeVex.PriveBex.Extensions.Data.Element.Rec
             _whereClausesGroup.Add(new WhereClause() { FieldName = "EmployeeID", Operator = WhereClauseOperator.Equal, TargetValue = _user.EmployeeID });
             var resultGroup = _dbIris.GetData("PCMWFCUSTGRUPAPPR", _whereClausesGroup);
             var _group = new List<string>();
-            foreach (var _res2 in resultGroup)
+            foreach (var _groupRow in resultGroup)
             {
-                _group.Add(_res2["RoleID"].ToString());
+                _group.Add(_groupRow["RoleID"].ToString());
             }
 
             var _where = new List<WhereClause>();
